@@ -237,8 +237,15 @@ namespace WebMDf
 
         private void ApplicationBarIconButton_Click_1(object sender, EventArgs e)
         {
-            // Reload is done by navigating again to the last completed address.
-            browser.Navigate(lastUri);
+            // While a page loads the button cancels it; otherwise it reloads the last completed address.
+            if (loading.Visibility == Visibility.Visible)
+            {
+                browser.InvokeScript("eval", "document.execCommand('Stop')");
+                loading.Visibility = Visibility.Collapsed;
+                refreshBtn.IconUri = new Uri("/Images/refresh.png", UriKind.Relative);
+            }
+            else
+                browser.Navigate(lastUri);
         }
 
         private void forwardBtn_Click(object sender, EventArgs e)

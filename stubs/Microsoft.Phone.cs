@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Net.Http;
 using System.Net.NetworkInformation;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -103,6 +104,7 @@ namespace Microsoft.Phone.Controls
     {
         private readonly List<Uri> history = new List<Uri>();
         private int index = -1;
+        private CancellationTokenSource loads = new CancellationTokenSource();
 
         public bool IsScriptEnabled { get; set; }
 
@@ -153,6 +155,19 @@ namespace Microsoft.Phone.Controls
         }
 
         /// <summary>
+        /// No page script runs here but the browser's Stop command: it ends the pending loads, with no event.
+        /// </summary>
+        public object InvokeScript(string scriptName, params string[] args)
+        {
+            if (scriptName == "eval" && args[0] == "document.execCommand('Stop')")
+            {
+                this.loads.Cancel();
+                this.loads = new CancellationTokenSource();
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Returns at once; on the UI thread it then raises Navigating, fetches the page off it, and back on
         /// it moves in the history and raises Navigated, or raises NavigationFailed.
         /// </summary>
@@ -163,9 +178,12 @@ namespace Microsoft.Phone.Controls
                 Console.WriteLine("browser navigating: " + uri);
                 this.Navigating?.Invoke(this, new NavigatingEventArgs());
                 this.Dispatcher.Pending++;
-                Fetch(uri).ContinueWith(fetched => this.Dispatcher.BeginInvoke(() =>
+                var stop = this.loads.Token;
+                Fetch(uri, stop).ContinueWith(fetched => this.Dispatcher.BeginInvoke(() =>
                 {
                     this.Dispatcher.Pending--;
+                    if (stop.IsCancellationRequested)
+                        return;
                     if (fetched.Result)
                     {
                         move();
@@ -181,12 +199,12 @@ namespace Microsoft.Phone.Controls
             });
         }
 
-        private static async Task<bool> Fetch(Uri uri)
+        private static async Task<bool> Fetch(Uri uri, CancellationToken stop)
         {
             try
             {
                 using (var http = new HttpClient())
-                using (var response = await http.GetAsync(uri))
+                using (var response = await http.GetAsync(uri, stop))
                 {
                     return response.IsSuccessStatusCode;
                 }

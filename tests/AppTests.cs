@@ -66,6 +66,12 @@ namespace WebMDf.Tests
             Dispatcher.UI.Run(TimeSpan.FromMilliseconds(300), false);
             Assert.Equal(Visibility.Visible, Page.loading.Visibility);
             Assert.Equal("/Images/cancel.png", Page.refreshBtn.IconUri.OriginalString);
+            var requests = this.server.Requests.Count;
+            Start.Command("tap refresh");
+            Assert.Equal(requests, this.server.Requests.Count);
+            Assert.Equal(Visibility.Collapsed, Page.loading.Visibility);
+            Assert.Equal("/Images/refresh.png", Page.refreshBtn.IconUri.OriginalString);
+            Page.browser.Navigate(new Uri("http://www.webmd.com/slow"));
             this.server.Release.Set();
             Start.Command("wait 0");
             Assert.Equal(Visibility.Collapsed, Page.loading.Visibility);
