@@ -11,14 +11,14 @@ namespace WebMDf
         public IntroControl()
         {
             InitializeComponent();
-            this.Loaded += StartingPage_Loaded;
+            this.Loaded += IntroControl_Loaded;
         }
 
         /// <summary>
         /// The two-second wait runs on a worker thread so the UI stays live; hiding is marshalled
         /// back through the Dispatcher because controls are UI-thread only.
         /// </summary>
-        private async void StartingPage_Loaded(object sender, RoutedEventArgs e)
+        private async void IntroControl_Loaded(object sender, RoutedEventArgs e)
         {
             System.Threading.Tasks.Task.Factory.StartNew(() =>
                 {

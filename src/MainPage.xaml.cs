@@ -230,12 +230,12 @@ namespace WebMDf
             }
         }
 
-        private void ApplicationBarIconButton_Click(object sender, EventArgs e)
+        private void backBtn_Click(object sender, EventArgs e)
         {
             browser.GoBack();
         }
 
-        private void ApplicationBarIconButton_Click_1(object sender, EventArgs e)
+        private void refreshBtn_Click(object sender, EventArgs e)
         {
             // While a page loads the button cancels it; otherwise it reloads the last completed address.
             if (loading.Visibility == Visibility.Visible)

@@ -19,7 +19,7 @@ namespace WebMDf
         /// Goes back to the main page only when a network is reported; otherwise the tap does
         /// nothing, and the new MainPage counts as another launch.
         /// </summary>
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void tryAgain_Click(object sender, RoutedEventArgs e)
         {
             if (DeviceNetworkInformation.IsNetworkAvailable)
             {
