@@ -43,7 +43,7 @@ namespace WebMDf
         /// True when no interstitial is on screen; it blocks a new ad from opening over one already
         /// shown.
         /// </summary>
-        private bool flag = true;
+        private bool interstitialClosed = true;
         private bool rateUsHooked;
 
         private string uriString
@@ -65,7 +65,7 @@ namespace WebMDf
             Globo.AppOpened();
         }
 
-        private async void MainPage_Loaded(object sender, RoutedEventArgs ex)
+        private async void MainPage_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -91,16 +91,16 @@ namespace WebMDf
                                             };
                                         this.interstitialAd.AdClosed += delegate
                                             {
-                                                this.flag = true;
+                                                this.interstitialClosed = true;
                                             };
 
                                         interstitialAd.NewAdAvailable += delegate
                                             {
                                                 // Shows the ad only if the last one was closed; ads
                                                 // arriving while one is open are dropped.
-                                                if (this.flag)
+                                                if (this.interstitialClosed)
                                                 {
-                                                    this.flag = false;
+                                                    this.interstitialClosed = false;
                                                     this.interstitialAd.ShowInterstitial();
                                                 }
                                             };
@@ -150,9 +150,9 @@ namespace WebMDf
                     browser.Navigated += browser_Navigated;
                 }
             }
-            catch (System.Exception h)
+            catch (System.Exception ex)
             {
-                MessageBox.Show(h.ToString());
+                MessageBox.Show(ex.ToString());
             }
         }
 
