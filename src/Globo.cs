@@ -45,11 +45,8 @@ namespace WebMDf
         {
             get
             {
-                var r = IsolatedStorageSettings.ApplicationSettings;
-                var x = r["rateFlag"];
-
                 // Any stored value other than "1" counts as no.
-                return x.ToString() == "1";
+                return IsolatedStorageSettings.ApplicationSettings["rateFlag"].ToString() == "1";
             }
             set
             {
@@ -86,9 +83,7 @@ namespace WebMDf
         {
             get
             {
-                var r = IsolatedStorageSettings.ApplicationSettings;
-                var x = int.Parse(r["filesCount"].ToString());
-                return x;
+                return int.Parse(IsolatedStorageSettings.ApplicationSettings["filesCount"].ToString());
             }
             
         }

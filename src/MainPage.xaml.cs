@@ -74,12 +74,12 @@ namespace WebMDf
                     #region Interstitial
                     // Runs forever on a worker thread: every 5.5 minutes a new interstitial is
                     // built on the UI thread and loaded.
-                    Task.Factory.StartNew(new Action(() =>
+                    Task.Factory.StartNew(() =>
                     {
                         while (true)
                         {
-                            base.Dispatcher.BeginInvoke(
-                                new Action(() =>
+                            Dispatcher.BeginInvoke(
+                                () =>
                                     {
                                         this.interstitialAd = new SomaInterstitialAd
                                             {
@@ -105,12 +105,12 @@ namespace WebMDf
                                                 }
                                             };
                                         this.interstitialAd.LoadInterstitial();
-                                    }));
+                                    });
                             Task.Delay(TimeSpan.FromMinutes(5.5)).Wait();
                         }
-                    }));
+                    });
                     #endregion
-                    this.loadedFlag = !this.loadedFlag;
+                    this.loadedFlag = true;
 
                     // The app bar buttons are fetched by position, so their order in the XAML must
                     // stay back, refresh, forward.
@@ -206,8 +206,7 @@ namespace WebMDf
                     this.rateUsHooked = true;
                     this.rateUsMsgBox.rateBtn.Click += (o, ev) =>
                     {
-                        MarketplaceReviewTask mk = new MarketplaceReviewTask();
-                        mk.Show();
+                        new MarketplaceReviewTask().Show();
                     };
                 }
             }
